@@ -66,7 +66,8 @@ namespace SqlServerStandIn
             using (var read = command.Connection.CreateCommand())
             {
                 read.Transaction = command.Transaction;
-                read.CommandText = "SELECT name FROM sqlite_master WHERE name = '" + SqlServerDatabase.FunctionTable + "'";
+                read.CommandText = "SELECT name FROM sqlite_master WHERE name = @name";
+                read.Parameters.Add(new SQLiteParameter("@name", SqlServerDatabase.FunctionTable));
                 if (read.ExecuteScalar() == null)
                     return functions;
                 read.CommandText = "SELECT Name, Parameters, Body FROM " + SqlServerDatabase.FunctionTable;
@@ -90,9 +91,10 @@ namespace SqlServerStandIn
             sql = ReplaceAll(sql, @"\bISNULL(?=\s*\()", m => "IFNULL");
             sql = ReplaceAll(sql, @"(?<='\s*)\+|\+(?=\s*')", m => "||");
             Match top;
-            while ((top = Regex.Match(Mask(sql), @"\bTOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", RegexOptions.IgnoreCase)).Success)
+            string masked;
+            while ((top = Regex.Match(masked = Mask(sql), @"\bTOP\s*(?:\(\s*(\d+)\s*\)|(\d+))", RegexOptions.IgnoreCase)).Success)
             {
-                var end = ClosingParenthesis(Mask(sql), top.Index);
+                var end = ClosingParenthesis(masked, top.Index);
                 sql = sql.Substring(0, top.Index) + sql.Substring(top.Index + top.Length, end - top.Index - top.Length)
                     + " LIMIT " + top.Groups[1].Value + top.Groups[2].Value + sql.Substring(end);
             }
@@ -100,9 +102,8 @@ namespace SqlServerStandIn
                 return sql;
             Match call;
             var pattern = @"\b(" + string.Join("|", functions.Keys.Select(Regex.Escape)) + @")\s*\(";
-            while ((call = Regex.Match(Mask(sql), pattern, RegexOptions.IgnoreCase)).Success)
+            while ((call = Regex.Match(masked = Mask(sql), pattern, RegexOptions.IgnoreCase)).Success)
             {
-                var masked = Mask(sql);
                 var open = call.Index + call.Length - 1;
                 var close = ClosingParenthesis(masked, open + 1);
                 var arguments = new List<string>();
