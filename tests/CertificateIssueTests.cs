@@ -15,11 +15,12 @@ namespace IS.DaldeNia.DAL.Tests
             using (var s = new Seed())
             {
                 var known = s.Add(new EducationDocument { Number = "D 1", Type = "ДИПЛОМ", Issued = "ПУ-1", Categories = "B", PhysicalPerson_Id = s.Ivanov.Id });
-                s.Add(new ExamineeEducationDocument { Examinee_Id = 5, Institution_Id = 3, Serie = "D", Number = "1", Type = "ДИПЛОМ", Issued = "ПУ-1", Categories = "B" });
-                s.Add(new ExamineeEducationDocument { Examinee_Id = 5, Institution_Id = 3, Serie = "S", Number = "2", Type = "СВИДЕТЕЛЬСТВО", Issued = "ПУ-1", Categories = "C", IssueDate = new DateTime(1800, 1, 1) });
+                var institution = Guid.NewGuid();
+                s.Add(new ExamineeEducationDocument { Examinee_Id = 5, Institution_Guid = institution, Serie = "D", Number = "1", Type = "ДИПЛОМ", Issued = "ПУ-1", Categories = "B" });
+                s.Add(new ExamineeEducationDocument { Examinee_Id = 5, Institution_Guid = institution, Serie = "S", Number = "2", Type = "СВИДЕТЕЛЬСТВО", Issued = "ПУ-1", Categories = "C", IssueDate = new DateTime(1800, 1, 1) });
                 s.Add(new ExamineeEducationDocument { Examinee_Id = 5, Institution_Id = 4, Serie = "X", Number = "9" });
                 s.Add(new EPGUCertificateIssueStatement { PguId = "pgu-1", SerieCertificateBefore = "BB", NumberCertificateBefore = "123", SerieCertificateBeforeNational = "NN", NumberCertificateBeforeNational = "77", IssuedCertificateBeforeNational = "ГОСТЕХНАДЗОР", StateOfExtraditionNational = "КАЗАХСТАН" });
-                var examinee = new Examinee { Id = 5, Institution_Id = 3, MedicalCertificateNumber = "M-1", EducationDocumentCategories = "B,C" };
+                var examinee = new Examinee { Id = 5, Institution_Guid = institution, MedicalCertificateNumber = "M-1", EducationDocumentCategories = "B,C" };
 
                 var builder = new CertificateBuilder(new CertificateIssueOperation { Person_Id = s.Ivanov.Id }, s.Uow);
                 builder.SetValuesByExamineeExam(new Core.Data.Exam { ProtocolNumber = "2024000123", InstitutionName = "ГТН" }, examinee, false, null, 100, new CertificateCategoryStruct { B = true, C = true }, "pgu-1");

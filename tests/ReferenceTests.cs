@@ -54,23 +54,23 @@ namespace IS.DaldeNia.DAL.Tests
             using (var s = new Seed())
             {
                 s.Add(new ReasonIssued { Name = "УТРАТА" });
-                s.Add(new ReasonIssued { Name = "ЗАМЕНА" });
+                s.Add(new ReasonIssued { Name = "замена" });
                 s.Add(new EducationDocumentType { Name = "СВИДЕТЕЛЬСТВО" });
-                s.Add(new EducationDocumentType { Name = "ДИПЛОМ" });
+                s.Add(new EducationDocumentType { Name = "диплом" });
                 var reasons = new ReasonIssuedDAO(s.Uow);
                 Assert.Empty(reasons.GetAll());
                 reasons.Load();
                 Assert.Equal(2, reasons.GetAll().Count);
-                Assert.Equal(new[] { "ЗАМЕНА", "УТРАТА" }, reasons.GetAllName());
+                Assert.Equal(new[] { "замена", "УТРАТА" }, reasons.GetAllName());
                 foreach (EPGUCertificateReasonIssuedType type in Enum.GetValues(typeof(EPGUCertificateReasonIssuedType)))
                     Assert.NotEmpty(reasons.GetForEPGUCertificateIssue(type));
-                Assert.Equal(new[] { "ЗАМЕНА", "УТРАТА" }, reasons.GetForEPGUCertificateIssue(EPGUCertificateReasonIssuedType.Certificate));
+                Assert.Equal(new[] { "замена", "УТРАТА" }, reasons.GetForEPGUCertificateIssue(EPGUCertificateReasonIssuedType.Certificate));
                 Assert.Equal(new[] { "САМОПОДГОТОВКА", "ПРОХОЖДЕНИЕ ПОДГОТОВКИ В ОБРАЗОВАТЕЛЬНОМ УЧРЕЖДЕНИИ" }, reasons.GetForEPGUCertificateIssue(EPGUCertificateReasonIssuedType.Dtt_30_1_ot_09_09_2013));
                 Assert.Throws<Exception>(() => reasons.GetForEPGUCertificateIssue((EPGUCertificateReasonIssuedType)99));
 
                 var types = new EducationDocumentTypeDAO(s.Uow);
                 types.Load();
-                Assert.Equal(new[] { "ДИПЛОМ", "СВИДЕТЕЛЬСТВО" }, types.GetAll().Select(x => x.Name));
+                Assert.Equal(new[] { "диплом", "СВИДЕТЕЛЬСТВО" }, types.GetAll().Select(x => x.Name));
             }
         }
 

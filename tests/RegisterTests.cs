@@ -21,7 +21,7 @@ namespace IS.DaldeNia.DAL.Tests
                 var dao = new CommonCertificateOperationDAO(s.Uow);
                 Func<List<RegisterCertificateView>, IEnumerable<long>> ids = rows => rows.Select(x => x.Id);
                 Assert.Equal(new[] { s.First.Id, s.Second.Id, s.PetrovCertificate.Id }, ids(dao.GetRegisterCertificate(false, null, null, null, null, null, false, null, null, null)));
-                Assert.Equal(new[] { s.Second.Id }, ids(dao.GetRegisterCertificate(false, new DateTime(2025, 3, 10, 12, 0, 0), new DateTime(2025, 3, 10), " ИВАНОВ ", "1002", 10, false, "123456", "УТРАТА", "%B%%D%")));
+                Assert.Equal(new[] { s.Second.Id }, ids(dao.GetRegisterCertificate(false, new DateTime(2025, 3, 10, 12, 0, 0), new DateTime(2025, 3, 10), " Иванов ", "1002", 10, false, "123456", "УТРАТА", "%B%%D%")));
                 Assert.Equal(new[] { s.PetrovCertificate.Id }, ids(dao.GetRegisterCertificate(false, null, null, null, null, null, false, null, null, "%AI%")));
                 Assert.Empty(dao.GetRegisterCertificate(false, null, null, null, null, null, false, null, null, "%AII%"));
                 Assert.Equal(new[] { s.Second.Id, s.PetrovCertificate.Id }, ids(dao.GetRegisterCertificate(false, null, null, null, null, 10, true, null, null, null)));
@@ -105,6 +105,8 @@ namespace IS.DaldeNia.DAL.Tests
         {
             using (var s = new Seed())
             {
+                s.Ivanov.Fullname = "Иванов Иван Иванович";
+                s.Uow.SaveChanges();
                 var dao = new CommonCertificateOperationDAO(s.Uow);
                 var found = dao.GetPersonCategories("ИВАНОВИВАНИВАНОВИЧ");
                 Assert.Equal(new[] { "B,C", "B,C,D" }, found.OrderBy(x => x.Id).Select(x => x.Categories));
@@ -132,7 +134,7 @@ namespace IS.DaldeNia.DAL.Tests
                 s.Uow.ExecuteCommand("INSERT INTO PersonRestrictionSet (PersonName, BirthDate, INN, Restriction) VALUES ({0}, {1}, NULL, {2}), ({0}, {3}, NULL, {4}), ({5}, NULL, {6}, {7})",
                     "ИВАНОВ ИВАН ИВАНОВИЧ", new DateTime(1990, 5, 1), "ЛИШЕН ПРАВ", new DateTime(1991, 5, 1), "ДРУГОЙ", "ООО РОМАШКА", "7701234567", "АРЕСТ");
                 var dao = new UnitedPersonRestrictionViewDAO(s.Uow);
-                Assert.Equal(new[] { "ЛИШЕН ПРАВ" }, dao.GetPersonRestrictions(new PersonView { IsPhysical = true, Name = "ИВАНОВ ИВАН ИВАНОВИЧ", BirthDate = new DateTime(1990, 5, 1) }).Select(x => x.Restriction));
+                Assert.Equal(new[] { "ЛИШЕН ПРАВ" }, dao.GetPersonRestrictions(new PersonView { IsPhysical = true, Name = "Иванов Иван Иванович", BirthDate = new DateTime(1990, 5, 1) }).Select(x => x.Restriction));
                 Assert.Equal(new[] { "АРЕСТ" }, dao.GetPersonRestrictions(new PersonView { Name = "ООО РОМАШКА", Inn = "7701234567" }).Select(x => x.Restriction));
                 Assert.Empty(dao.GetPersonRestrictions(new PersonView { Name = "ООО РОМАШКА", Inn = "1" }));
             }
@@ -163,6 +165,7 @@ namespace IS.DaldeNia.DAL.Tests
                 Assert.Equal(new[] { s.Second.Id, s.PetrovCertificate.Id }, export.GetCurrent(all[0].UpdateTimestamp).Select(x => x.Id));
                 Assert.Empty(export.GetCurrent(last));
 
+                new CommonCertificateOperationDAO(s.Uow).DeleteAndCommit(s.PetrovCertificate.Id);
                 string error;
                 new CommonCertificateOperationDAO(s.Uow).SaveCertificateOperation(s.First, 100, true, out error, true, null, null, null);
                 Assert.Equal(new[] { s.First.Id }, export.GetCurrent(last).Select(x => x.Id));

@@ -2,77 +2,82 @@
 -- inline table functions in SQL Server's CREATE FUNCTION ... RETURNS TABLE AS RETURN (...) form).
 -- Tables: <Root>Set, and <Root>Set_<Type> for each subtype, one column per mapped property.
 
-CREATE TABLE OperationTypeSet (Id integer PRIMARY KEY, Name nvarchar);
-CREATE TABLE SpecialDocumentTypeSet (Id integer PRIMARY KEY, Name nvarchar);
-CREATE TABLE SpecialDocumentSubtypeSet (Id integer PRIMARY KEY, Name nvarchar);
-CREATE TABLE SpecialDocumentBlockSet (Id integer PRIMARY KEY, Serie nvarchar, Subtype_Id integer);
+-- Text columns take the collation of a Russian SQL Server database, which the stand-in registers.
+
+CREATE TABLE OperationTypeSet (Id integer PRIMARY KEY, Name nvarchar COLLATE Cyrillic_General_CI_AS);
+CREATE TABLE SpecialDocumentTypeSet (Id integer PRIMARY KEY, Name nvarchar COLLATE Cyrillic_General_CI_AS);
+CREATE TABLE SpecialDocumentSubtypeSet (Id integer PRIMARY KEY, Name nvarchar COLLATE Cyrillic_General_CI_AS);
+CREATE TABLE SpecialDocumentBlockSet (Id integer PRIMARY KEY, Serie nvarchar COLLATE Cyrillic_General_CI_AS, Subtype_Id integer);
 CREATE TABLE SpecialDocumentSet (Id integer PRIMARY KEY, Number int NOT NULL, SpecialDocumentBlock_Id integer);
-CREATE TABLE InspectorateSet (Id integer PRIMARY KEY, Code int NOT NULL, Name nvarchar);
-CREATE TABLE InspectorSet (Id integer PRIMARY KEY, Name nvarchar, Inspectorate_Id integer);
-CREATE TABLE PersonSet (Id integer PRIMARY KEY, Number integer, Fullname nvarchar);
+CREATE TABLE InspectorateSet (Id integer PRIMARY KEY, Code int NOT NULL, Name nvarchar COLLATE Cyrillic_General_CI_AS);
+CREATE TABLE InspectorSet (Id integer PRIMARY KEY, Name nvarchar COLLATE Cyrillic_General_CI_AS, Inspectorate_Id integer);
+CREATE TABLE PersonSet (Id integer PRIMARY KEY, Number integer, Fullname nvarchar COLLATE Cyrillic_General_CI_AS);
 -- SerieNumberPassport is read by the registers only; no entity maps it.
-CREATE TABLE PersonSet_PhysicalPerson (Id integer PRIMARY KEY, BirthDate datetime, SerieNumberPassport nvarchar);
-CREATE TABLE PersonRestrictionSet (Id integer PRIMARY KEY, PersonName nvarchar, BirthDate datetime, INN nvarchar, Restriction nvarchar);
+CREATE TABLE PersonSet_PhysicalPerson (Id integer PRIMARY KEY, BirthDate datetime, SerieNumberPassport nvarchar COLLATE Cyrillic_General_CI_AS);
+CREATE TABLE PersonRestrictionSet (Id integer PRIMARY KEY, PersonName nvarchar COLLATE Cyrillic_General_CI_AS, BirthDate datetime, INN nvarchar COLLATE Cyrillic_General_CI_AS, Restriction nvarchar COLLATE Cyrillic_General_CI_AS);
 
 CREATE TABLE OperationSet (Id integer PRIMARY KEY, OperationDate datetime NOT NULL, Person_Id integer, Inspector_Id integer,
-    OperationType_Id integer, EPGUStatement_Id nvarchar);
+    OperationType_Id integer, EPGUStatement_Id nvarchar COLLATE Cyrillic_General_CI_AS);
 CREATE TABLE OperationSet_CommonCertificateOperation (Id integer PRIMARY KEY,
     A bit NOT NULL, AI bit NOT NULL, AII bit NOT NULL, AIII bit NOT NULL, AIV bit NOT NULL,
     B bit NOT NULL, C bit NOT NULL, D bit NOT NULL, E bit NOT NULL, F bit NOT NULL,
-    ReasonIssued nvarchar, ExamProtocolDate datetime, ExamIssueProtocol nvarchar, ExamProtocolNumber nvarchar,
-    MedicalCertificateNumber nvarchar, MedicalCertificateIssued nvarchar, MedicalCertificateIssueDate datetime,
-    IsNational bit NOT NULL, CertificateSerie nvarchar, CertificateNumber int);
+    ReasonIssued nvarchar COLLATE Cyrillic_General_CI_AS, ExamProtocolDate datetime, ExamIssueProtocol nvarchar COLLATE Cyrillic_General_CI_AS, ExamProtocolNumber nvarchar COLLATE Cyrillic_General_CI_AS,
+    MedicalCertificateNumber nvarchar COLLATE Cyrillic_General_CI_AS, MedicalCertificateIssued nvarchar COLLATE Cyrillic_General_CI_AS, MedicalCertificateIssueDate datetime,
+    IsNational bit NOT NULL, CertificateSerie nvarchar COLLATE Cyrillic_General_CI_AS, CertificateNumber int);
 -- UpdateTimestamp is SQL Server's rowversion: the triggers below move it on insert and update.
-CREATE TABLE OperationSet_CertificateIssueOperation (Id integer PRIMARY KEY, SerieCertificateBefore nvarchar,
-    NumberCertificateBefore int, IssueCertificateBefore nvarchar, IssueDateCertificateBefore datetime,
-    CategoryCertificateBefore nvarchar, UpdateTimestamp integer);
+CREATE TABLE OperationSet_CertificateIssueOperation (Id integer PRIMARY KEY, SerieCertificateBefore nvarchar COLLATE Cyrillic_General_CI_AS,
+    NumberCertificateBefore int, IssueCertificateBefore nvarchar COLLATE Cyrillic_General_CI_AS, IssueDateCertificateBefore datetime,
+    CategoryCertificateBefore nvarchar COLLATE Cyrillic_General_CI_AS, UpdateTimestamp integer);
 CREATE TABLE OperationSet_TempCertificateIssueOperation (Id integer PRIMARY KEY);
 CREATE TABLE OperationSet_TimeResolutionIssueOperation (Id integer PRIMARY KEY,
     A bit NOT NULL, AI bit NOT NULL, AII bit NOT NULL, AIII bit NOT NULL, AIV bit NOT NULL,
     B bit NOT NULL, C bit NOT NULL, D bit NOT NULL, E bit NOT NULL, F bit NOT NULL,
-    TimeResolutionSerie nvarchar, TimeResolutionNumber int);
+    TimeResolutionSerie nvarchar COLLATE Cyrillic_General_CI_AS, TimeResolutionNumber int);
 
 CREATE TABLE OperationSpecialDocumentSet (Id integer PRIMARY KEY, Operation_Id integer NOT NULL, SpecialDocument_Id integer,
     SpecialDocumentType_Id integer);
 CREATE TABLE PaidActionSet (Id integer PRIMARY KEY, Operation_Id integer NOT NULL);
 CREATE TABLE PaymentSet (Id integer PRIMARY KEY, PaidAction_Id integer);
 CREATE TABLE SubmittedDocumentSet (Id integer PRIMARY KEY, Operation_Id integer NOT NULL);
-CREATE TABLE PhotocopySet (Id integer PRIMARY KEY, Object_Id integer NOT NULL, ObjectType nvarchar);
+CREATE TABLE PhotocopySet (Id integer PRIMARY KEY, Object_Id integer NOT NULL, ObjectType nvarchar COLLATE Cyrillic_General_CI_AS);
 CREATE TABLE SurrenderedGrzSet (Id integer PRIMARY KEY, Operation_Id integer NOT NULL);
 CREATE TABLE StealingSpecialDocumentSet (Id integer PRIMARY KEY, Operation_Id integer NOT NULL);
 CREATE TABLE GISGMPChargeReferenceSet (Id integer PRIMARY KEY, Operation_Id integer NOT NULL, Charge_Id integer,
     PaymentDocument_Id integer);
 
-CREATE TABLE EducationDocumentSet (Id integer PRIMARY KEY, Number nvarchar, Type nvarchar, Issued nvarchar, Categories nvarchar,
-    Qualification nvarchar, IssueDate datetime, PhysicalPerson_Id integer, Inspectorate_Id integer);
+CREATE TABLE EducationDocumentSet (Id integer PRIMARY KEY, Number nvarchar COLLATE Cyrillic_General_CI_AS, Type nvarchar COLLATE Cyrillic_General_CI_AS, Issued nvarchar COLLATE Cyrillic_General_CI_AS, Categories nvarchar COLLATE Cyrillic_General_CI_AS,
+    Qualification nvarchar COLLATE Cyrillic_General_CI_AS, IssueDate datetime, PhysicalPerson_Id integer, Inspectorate_Id integer);
 CREATE TABLE EducationDocumentCertificateIssueOperationSet (Id integer PRIMARY KEY, EducationDocument_Id integer NOT NULL,
     CertificateIssueOperation_Id integer NOT NULL);
-CREATE TABLE EducationDocumentTypeSet (Id integer PRIMARY KEY, Name nvarchar);
-CREATE TABLE ReasonIssuedSet (Id integer PRIMARY KEY, Name nvarchar);
-CREATE TABLE CategorySet (Id integer PRIMARY KEY, Name nvarchar);
-CREATE TABLE CertificateSpecialMarkSet (Id integer PRIMARY KEY, Name nvarchar, Inspectorate_Id integer);
+CREATE TABLE EducationDocumentTypeSet (Id integer PRIMARY KEY, Name nvarchar COLLATE Cyrillic_General_CI_AS);
+CREATE TABLE ReasonIssuedSet (Id integer PRIMARY KEY, Name nvarchar COLLATE Cyrillic_General_CI_AS);
+CREATE TABLE CategorySet (Id integer PRIMARY KEY, Name nvarchar COLLATE Cyrillic_General_CI_AS);
+CREATE TABLE CertificateSpecialMarkSet (Id integer PRIMARY KEY, Name nvarchar COLLATE Cyrillic_General_CI_AS, Inspectorate_Id integer);
 CREATE TABLE CertificateFinallySet (Id integer PRIMARY KEY);
-CREATE TABLE RegionOptionSet (Id integer PRIMARY KEY, Value nvarchar);
+CREATE TABLE RegionOptionSet (Id integer PRIMARY KEY, Value nvarchar COLLATE Cyrillic_General_CI_AS);
 CREATE TABLE ExamineeEducationDocumentSet (Id integer PRIMARY KEY, Examinee_Id integer NOT NULL, Institution_Id integer,
-    Institution_Guid uniqueidentifier, Serie nvarchar, Number nvarchar, Type nvarchar, Issued nvarchar, Categories nvarchar,
-    Qualification nvarchar, IssueDate datetime);
+    Institution_Guid uniqueidentifier, Serie nvarchar COLLATE Cyrillic_General_CI_AS, Number nvarchar COLLATE Cyrillic_General_CI_AS, Type nvarchar COLLATE Cyrillic_General_CI_AS, Issued nvarchar COLLATE Cyrillic_General_CI_AS, Categories nvarchar COLLATE Cyrillic_General_CI_AS,
+    Qualification nvarchar COLLATE Cyrillic_General_CI_AS, IssueDate datetime);
 CREATE TABLE ExamineeExamSet (Id integer PRIMARY KEY, Operation_Id integer);
-CREATE TABLE EPGUCertificateIssueStatementSet (Id integer PRIMARY KEY, PguId nvarchar,
-    SerieCertificateBefore nvarchar, NumberCertificateBefore nvarchar, IssuedCertificateBefore nvarchar,
-    IssueDateCertificateBefore datetime, CategoryCertificateBefore nvarchar,
-    SerieCertificateBeforeNational nvarchar, NumberCertificateBeforeNational nvarchar, IssuedCertificateBeforeNational nvarchar,
-    IssueDateCertificateBeforeNational datetime, StateOfExtraditionNational nvarchar);
+CREATE TABLE EPGUCertificateIssueStatementSet (Id integer PRIMARY KEY, PguId nvarchar COLLATE Cyrillic_General_CI_AS,
+    SerieCertificateBefore nvarchar COLLATE Cyrillic_General_CI_AS, NumberCertificateBefore nvarchar COLLATE Cyrillic_General_CI_AS, IssuedCertificateBefore nvarchar COLLATE Cyrillic_General_CI_AS,
+    IssueDateCertificateBefore datetime, CategoryCertificateBefore nvarchar COLLATE Cyrillic_General_CI_AS,
+    SerieCertificateBeforeNational nvarchar COLLATE Cyrillic_General_CI_AS, NumberCertificateBeforeNational nvarchar COLLATE Cyrillic_General_CI_AS, IssuedCertificateBeforeNational nvarchar COLLATE Cyrillic_General_CI_AS,
+    IssueDateCertificateBeforeNational datetime, StateOfExtraditionNational nvarchar COLLATE Cyrillic_General_CI_AS);
 
+-- The database's last rowversion, as SQL Server's @@DBTS: it only grows, so no stamp is handed out twice.
+CREATE TABLE RowVersionCounter (Value integer NOT NULL);
+INSERT INTO RowVersionCounter VALUES (0);
 CREATE TRIGGER trCertificateIssueOperationInsert AFTER INSERT ON OperationSet_CertificateIssueOperation
 BEGIN
-    UPDATE OperationSet_CertificateIssueOperation SET UpdateTimestamp =
-        (SELECT IFNULL(MAX(UpdateTimestamp), 0) + 1 FROM OperationSet_CertificateIssueOperation) WHERE Id = NEW.Id;
+    UPDATE RowVersionCounter SET Value = Value + 1;
+    UPDATE OperationSet_CertificateIssueOperation SET UpdateTimestamp = (SELECT Value FROM RowVersionCounter) WHERE Id = NEW.Id;
 END;
 CREATE TRIGGER trCertificateIssueOperationUpdate AFTER UPDATE ON OperationSet_CertificateIssueOperation
     WHEN NEW.UpdateTimestamp IS OLD.UpdateTimestamp
 BEGIN
-    UPDATE OperationSet_CertificateIssueOperation SET UpdateTimestamp =
-        (SELECT IFNULL(MAX(UpdateTimestamp), 0) + 1 FROM OperationSet_CertificateIssueOperation) WHERE Id = NEW.Id;
+    UPDATE RowVersionCounter SET Value = Value + 1;
+    UPDATE OperationSet_CertificateIssueOperation SET UpdateTimestamp = (SELECT Value FROM RowVersionCounter) WHERE Id = NEW.Id;
 END;
 
 -- Reference rows: DaldeNiaOperationTypeEnum, PlatformSpecialDocumentTypeConsts, region options.
