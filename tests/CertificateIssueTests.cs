@@ -66,7 +66,7 @@ namespace IS.DaldeNia.DAL.Tests
                 {
                     var dao = new CertificateIssueOperationDAO(uow);
                     var issue = dao.GetById(s.Second.Id);
-                    Assert.Equal("D 1", issue.EducationDocumentCertificateIssueOperation.Single().EducationDocument.Number);
+                    Assert.Equal(("D 1", "Сидоров"), (issue.EducationDocumentCertificateIssueOperation.Single().EducationDocument.Number, issue.Inspector.Name));
                     Assert.Equal(("AA", 1002), (issue.OperationSpecialDocument.Single().SpecialDocument.SpecialDocumentBlock.Serie, issue.OperationSpecialDocument.Single().SpecialDocument.Number));
                     Assert.Single(issue.PaidAction.Single().Payment);
                     Assert.Single(issue.SubmittedDocument);

@@ -20,9 +20,10 @@ namespace IS.DaldeNia.DAL.Tests
             using (var uow = s.Reopen())
             {
                 var dao = new TempCertificateIssueOperationDAO(uow);
+                var byId = dao.GetById(s.Temp.Id);
+                Assert.Equal((5001, "Сидоров"), (byId.OperationSpecialDocument.Single().SpecialDocument.Number, byId.Inspector.Name));
                 Assert.Equal("Сидоров", dao.GetBySerieAndNumber("TT", 5001).Inspector.Name);
                 Assert.Null(dao.GetBySerieAndNumber("TT", 5002));
-                Assert.Equal(5001, dao.GetById(s.Temp.Id).OperationSpecialDocument.Single().SpecialDocument.Number);
                 Assert.Equal("T1", dao.GetLastNumberProtocol());
                 Assert.Equal("ГТН района", dao.GetAllOnPersonNumber(100).Single().Inspector.Inspectorate.Name);
                 Assert.Empty(dao.GetAllOnPersonNumber(200));
@@ -38,7 +39,8 @@ namespace IS.DaldeNia.DAL.Tests
                 using (var uow = s.Reopen())
                 {
                     var dao = new TimeResolutionIssueOperationDAO(uow);
-                    Assert.Equal(7001, dao.GetById(s.Permit.Id).OperationSpecialDocument.Single().SpecialDocument.Number);
+                    var byId = dao.GetById(s.Permit.Id);
+                    Assert.Equal((7001, "Сидоров"), (byId.OperationSpecialDocument.Single().SpecialDocument.Number, byId.Inspector.Name));
                     Assert.Single(dao.GetByEPGUStatementId("pgu-7").PaidAction);
                     Assert.Null(dao.GetByEPGUStatementId("pgu-0"));
                     var active = dao.GetActiveCertificate(100);

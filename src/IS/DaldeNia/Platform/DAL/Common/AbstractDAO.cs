@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Text.RegularExpressions;
 using IS.DaldeNia.Platform.Core.Data.Infrastructure.ParamQuery;
 
@@ -55,11 +56,13 @@ namespace IS.DaldeNia.Platform.DAL.Common
         }
 
         /// <summary>
-        /// Returns null when no row has this id.
+        /// The row of DbSetView whose Id is id (a query parameter); null when there is none.
         /// </summary>
         public virtual T GetById(long id)
         {
-            return DbSet.Find(id);
+            Expression<Func<long>> value = () => id;
+            var x = Expression.Parameter(typeof(T), "x");
+            return DbSetView.SingleOrDefault(Expression.Lambda<Func<T, bool>>(Expression.Equal(Expression.Property(x, "Id"), value.Body), x));
         }
 
         public virtual List<T> GetAll()
