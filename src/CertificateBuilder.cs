@@ -28,6 +28,7 @@ namespace IS.DaldeNia.DAL.Certificate
             SetOperationType(isHasActiveCertificate)
                 .SetProtocolValues(exam, examinee)
                 .SetCategories(categories)
+                .SetReasonIssued(reasonIssued)
                 .SetEducationDocuments(examinee, pguId, isHasActiveCertificate)
                 .SetMedicalValues(examinee);
             return _operation;
@@ -186,7 +187,7 @@ namespace IS.DaldeNia.DAL.Certificate
 
                     }
                
-                    if (examinee.EducationDocumentTypeName != null)
+                    if (examinee.EducationDocumentTypeName != null && !operation.EducationDocumentCertificateIssueOperation.Any(x => x.EducationDocument == eduDocument))
                     {
                         var newOperationEducationDocument = new EducationDocumentCertificateIssueOperation();
                         newOperationEducationDocument.EducationDocument = eduDocument;

@@ -558,6 +558,10 @@ namespace IS.DaldeNia.DAL.Certificate
             // yields "(Categories LIKE '%B' OR Categories LIKE '%B,%') AND (...C...)".
             if (categories != null)
             {
+                if (categories.Contains("%A%"))
+                {
+                    strbCat.Append(" AND (Categories LIKE '%A' OR Categories LIKE '%A,%')");
+                }
                 if (categories.Contains("%AI%"))
                 {
                     strbCat.Append(" AND (Categories LIKE '%AI' OR Categories LIKE '%AI,%')");

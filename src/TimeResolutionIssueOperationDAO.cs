@@ -80,7 +80,7 @@ namespace IS.DaldeNia.DAL.Certificate
         /// </summary>
         public TimeResolutionOperationView GetActiveCertificateView(long personNumber)
         {
-            return this._unitOfWork.ExecuteQuery<TimeResolutionOperationView>("SELECT TOP 1 * FROM vwTimeResolution WHERE PersonNumber = {0} ORDER BY DateIssued DESC", personNumber).SingleOrDefault();
+            return this._unitOfWork.ExecuteQuery<TimeResolutionOperationView>("SELECT TOP 1 * FROM vwTimeResolution WHERE PersonNumber = {0} ORDER BY DateIssued DESC, Id DESC", personNumber).SingleOrDefault();
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace IS.DaldeNia.DAL.Certificate
         public List<TimeResolutionOperationView> GetArchive(long personNumber)
         {
             List<TimeResolutionOperationView> l = new List<TimeResolutionOperationView>();
-            l = this._unitOfWork.ExecuteQuery<TimeResolutionOperationView>("SELECT * FROM vwTimeResolution WHERE PersonNumber = {0} ORDER BY DateIssued DESC", personNumber).ToList();
+            l = this._unitOfWork.ExecuteQuery<TimeResolutionOperationView>("SELECT * FROM vwTimeResolution WHERE PersonNumber = {0} ORDER BY DateIssued DESC, Id DESC", personNumber).ToList();
             if (l.Count >= 1)
             {
                 l.Remove(l[0]);
@@ -234,8 +234,7 @@ namespace IS.DaldeNia.DAL.Certificate
                 operation.TimeResolutionSerie = null;
                 operation.TimeResolutionNumber = null;
             }
-            // The tracker flag is always passed as true, whatever the caller gave.
-            base.Save(operation, inspector_Id, isEdit, out errorMessage, personNumber, paymentDocument_Id, charge_Id, oldCharge_Id, true);
+            base.Save(operation, inspector_Id, isEdit, out errorMessage, personNumber, paymentDocument_Id, charge_Id, oldCharge_Id, isTrackerEnabled);
         }
 
         public Platform.Core.Data.Inspector GetInspectorOnIdOperation(long id)

@@ -27,7 +27,7 @@ namespace IS.DaldeNia.DAL.Certificate
         {
             return
                 this._unitOfWork.ExecuteQuery<TimeResolutionOperationView>(
-                    "SELECT TOP 1 * FROM vwTimeResolution WHERE PersonNumber = {0} ORDER BY DateIssued DESC",
+                    "SELECT TOP 1 * FROM vwTimeResolution WHERE PersonNumber = {0} ORDER BY DateIssued DESC, Id DESC",
                     personNumber).SingleOrDefault();
         }
 
@@ -40,9 +40,9 @@ namespace IS.DaldeNia.DAL.Certificate
             List<TimeResolutionOperationView> returnList = new List<TimeResolutionOperationView>();
                 returnList =
                     _unitOfWork.ExecuteQuery<TimeResolutionOperationView>(
-                        "SELECT * FROM vwTimeResolution WHERE PersonNumber = {0} ORDER BY DateIssued DESC",
+                        "SELECT * FROM vwTimeResolution WHERE PersonNumber = {0} ORDER BY DateIssued DESC, Id DESC",
                         personNumber).ToList();
-                // Both queries share the same DateIssued DESC order, so index 0 is exactly the row
+                // Both queries share the same DateIssued DESC, Id DESC order, so index 0 is exactly the row
                 // reported as active.
                 if (returnList.Count >= 1)
                 {

@@ -20,10 +20,10 @@ namespace IS.DaldeNia.DAL.Tests
                 s.Add(new ExamineeEducationDocument { Examinee_Id = 5, Institution_Guid = institution, Serie = "S", Number = "2", Type = "СВИДЕТЕЛЬСТВО", Issued = "ПУ-1", Categories = "C", IssueDate = new DateTime(1800, 1, 1) });
                 s.Add(new ExamineeEducationDocument { Examinee_Id = 5, Institution_Id = 4, Serie = "X", Number = "9" });
                 s.Add(new EPGUCertificateIssueStatement { PguId = "pgu-1", SerieCertificateBefore = "BB", NumberCertificateBefore = "123", SerieCertificateBeforeNational = "NN", NumberCertificateBeforeNational = "77", IssuedCertificateBeforeNational = "ГОСТЕХНАДЗОР", StateOfExtraditionNational = "КАЗАХСТАН" });
-                var examinee = new Examinee { Id = 5, Institution_Guid = institution, MedicalCertificateNumber = "M-1", EducationDocumentCategories = "B,C" };
+                var examinee = new Examinee { Id = 5, Institution_Guid = institution, MedicalCertificateNumber = "M-1", EducationDocumentCategories = "B,C", EducationDocumentTypeName = "ДИПЛОМ" };
 
                 var builder = new CertificateBuilder(new CertificateIssueOperation { Person_Id = s.Ivanov.Id }, s.Uow);
-                builder.SetValuesByExamineeExam(new Core.Data.Exam { ProtocolNumber = "2024000123", InstitutionName = "ГТН" }, examinee, false, null, 100, new CertificateCategoryStruct { B = true, C = true }, "pgu-1");
+                Assert.Equal("ЗАМЕНА", builder.SetValuesByExamineeExam(new Core.Data.Exam { ProtocolNumber = "2024000123", InstitutionName = "ГТН" }, examinee, false, "ЗАМЕНА", 100, new CertificateCategoryStruct { B = true, C = true }, "pgu-1").ReasonIssued);
                 var issue = (CertificateIssueOperation)builder.SetReasonIssued("УТРАТА").Build();
 
                 Assert.Equal((long)DaldeNiaOperationTypeEnum.OperationCertificateIssueIncreaseWithConfirmCourse, issue.OperationType_Id);

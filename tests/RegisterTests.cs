@@ -18,12 +18,15 @@ namespace IS.DaldeNia.DAL.Tests
             using (var s = new Seed())
             {
                 s.Uow.ExecuteCommand("UPDATE PersonSet_PhysicalPerson SET SerieNumberPassport = {0} WHERE Id = {1}", "4510 123456", s.Ivanov.Id);
+                s.First.A = true;
+                s.Uow.SaveChanges();
                 var dao = new CommonCertificateOperationDAO(s.Uow);
                 Func<List<RegisterCertificateView>, IEnumerable<long>> ids = rows => rows.Select(x => x.Id);
                 Assert.Equal(new[] { s.First.Id, s.Second.Id, s.PetrovCertificate.Id }, ids(dao.GetRegisterCertificate(false, null, null, null, null, null, false, null, null, null)));
                 Assert.Equal(new[] { s.Second.Id }, ids(dao.GetRegisterCertificate(false, new DateTime(2025, 3, 10, 12, 0, 0), new DateTime(2025, 3, 10), " Иванов ", "1002", 10, false, "123456", "УТРАТА", "%B%%D%")));
                 Assert.Equal(new[] { s.PetrovCertificate.Id }, ids(dao.GetRegisterCertificate(false, null, null, null, null, null, false, null, null, "%AI%")));
                 Assert.Empty(dao.GetRegisterCertificate(false, null, null, null, null, null, false, null, null, "%AII%"));
+                Assert.Equal(new[] { s.First.Id }, ids(dao.GetRegisterCertificate(false, null, null, null, null, null, false, null, null, "%A%")));
                 Assert.Equal(new[] { s.Second.Id, s.PetrovCertificate.Id }, ids(dao.GetRegisterCertificate(false, null, null, null, null, 10, true, null, null, null)));
                 Assert.Empty(dao.GetRegisterCertificate(false, null, null, null, null, 0, false, null, null, null));
                 Assert.Equal(new[] { s.First.Id }, ids(dao.GetRegisterCertificate(false, null, null, null, null, null, false, null, null, null, false, 1)));
