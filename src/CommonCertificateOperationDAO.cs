@@ -30,7 +30,7 @@ namespace IS.DaldeNia.DAL.Certificate
         /// Base query for this DAO. It narrows the set to certificate operations and eager-loads
         /// the documents and inspector that callers read from the result.
         /// </summary>
-        protected override System.Linq.IQueryable<CommonCertificateOperation> DbSetView
+        protected override IQueryable<CommonCertificateOperation> DbSetView
         {
             get
             {
@@ -258,14 +258,14 @@ namespace IS.DaldeNia.DAL.Certificate
         public List<object> GetSerieAndNumber(long id)
         {
             var result = new List<object>();
-            var osd = _unitOfWork.DbSet<OperationSpecialDocument>().Where(x => x.Operation_Id == id).ToList();
+            var operationSpecialDocuments = _unitOfWork.DbSet<OperationSpecialDocument>().Where(x => x.Operation_Id == id).ToList();
             SpecialDocument specialDocument = null;
-            if (osd.Count > 0)
+            if (operationSpecialDocuments.Count > 0)
             {
-                var osp = osd.FirstOrDefault().Id;
+                var operationSpecialDocumentId = operationSpecialDocuments.FirstOrDefault().Id;
                 specialDocument = _unitOfWork.DbSet<SpecialDocument>()
                                                    .Include(x => x.SpecialDocumentBlock)
-                                                   .FirstOrDefault(x => x.OperationSpecialDocument.Where(e => e.Id == osp).Count() > 0);
+                                                   .FirstOrDefault(x => x.OperationSpecialDocument.Where(e => e.Id == operationSpecialDocumentId).Count() > 0);
             }
             if (specialDocument != null)
             {
@@ -283,7 +283,6 @@ namespace IS.DaldeNia.DAL.Certificate
         public List<CommonCertificateOperation> GetArchive(long personNumber, bool isCertificate)
         {
             List<CommonCertificateOperation> list;
-                list = new List<CommonCertificateOperation>();
             if (isCertificate)
             {
                 list = DbSet.OfType<CertificateIssueOperation>().Where(x => x.Person.Number == personNumber)
@@ -311,7 +310,6 @@ namespace IS.DaldeNia.DAL.Certificate
         public List<CertificateIssueView> GetArchiveView(long personNumber, bool isCertificate)
         {
             List<CertificateIssueView> list;
-            list = new List<CertificateIssueView>();
             if (isCertificate)
             {
                 list = _unitOfWork.ExecuteQuery<CertificateIssueView>("SELECT [Type],[IsCertificate],[Serie],[Number],[Categories],[DateIssued],[EndDate],[Id] ,[NumberMedical],[IssuedMedical],[DateIssuedMedical] ,[PersonId] ,[PersonNumber],[Inspectorate_Id] FROM vwCertificate WHERE PersonNumber = {0} ORDER BY DateIssued DESC", personNumber).ToList();
@@ -335,7 +333,7 @@ namespace IS.DaldeNia.DAL.Certificate
         public CommonCertificateOperation GetActiveCertificate(long personNumber, bool isCertificate)
         {
             // Loads all categories into the unit of work. The result is not used directly.
-            var cat = _unitOfWork.DbSet<Category>().ToList();
+            _unitOfWork.DbSet<Category>().ToList();
             if (isCertificate)
             {
                 return DbSet.OfType<CertificateIssueOperation>().Where(x => x.Person.Number == personNumber)
@@ -545,12 +543,12 @@ namespace IS.DaldeNia.DAL.Certificate
         /// </summary>
         public List<RegisterCertificateView> GetRegisterCertificate(bool IsTempCertificate, DateTime? startDate, DateTime? endDate,
             string name,
-             string serNum, int? curretnInsp, bool isLastCertificate, string serNumPerson, string issueReason, string categories, bool isCalledForRegister = false, int searchResults = -1)
+             string serNum, int? currentInsp, bool isLastCertificate, string serNumPerson, string issueReason, string categories, bool isCalledForRegister = false, int searchResults = -1)
         {
             // Widens the bounds to whole days, so a single date picks up the entire day.
             startDate = DateHelper.StartOfDay(startDate);
             endDate = DateHelper.EndOfDay(endDate);
-            var xx = new List<RegisterCertificateView>();
+            var result = new List<RegisterCertificateView>();
             var strbCat = new StringBuilder();
 
             // categories is read as tokens such as "%B%". Each token present adds a condition that
@@ -609,11 +607,11 @@ namespace IS.DaldeNia.DAL.Certificate
             // no token matched, and then no category filter is added.
             categories = strbCat.ToString();
 
-            if (!curretnInsp.HasValue)
+            if (!currentInsp.HasValue)
             {
                 if (!IsTempCertificate)
 
-                    xx.AddRange(_unitOfWork.ExecuteQuery<RegisterCertificateView>("SELECT " +
+                    result.AddRange(_unitOfWork.ExecuteQuery<RegisterCertificateView>("SELECT " +
                                                                                 (searchResults != -1 ? ("TOP(" + searchResults + ")") : "")
                                                                     + " *  FROM " + (isLastCertificate ? "vwRegisterCertificateActual" : "vwRegisterCertificate") + " where OperationDate " +
                                                                     "BETWEEN ISNULL({0}, OperationDate) AND ISNULL({1}, OperationDate)"
@@ -625,7 +623,7 @@ namespace IS.DaldeNia.DAL.Certificate
                                                                     + " order by OperationDate,SerieNumber", startDate, endDate, name, serNum, serNumPerson, issueReason).ToList());
                 else
 
-                    xx.AddRange(_unitOfWork.ExecuteQuery<RegisterCertificateView>("SELECT " +
+                    result.AddRange(_unitOfWork.ExecuteQuery<RegisterCertificateView>("SELECT " +
                                                     (searchResults != -1 ? ("TOP(" + searchResults + ")") : "")
                                                     + " * FROM vwRegisterTempCertificate  where OperationDate " +
                                                  "BETWEEN ISNULL({0}, OperationDate) AND ISNULL({1}, OperationDate)"
@@ -640,7 +638,7 @@ namespace IS.DaldeNia.DAL.Certificate
             {
                 if (!IsTempCertificate)
 
-                    xx.AddRange(_unitOfWork.ExecuteQuery<RegisterCertificateView>("SELECT  "
+                    result.AddRange(_unitOfWork.ExecuteQuery<RegisterCertificateView>("SELECT  "
 
                                                  + (searchResults != -1 ? ("TOP(" + searchResults + ")") : "")
                                                                                     + " * FROM " + (isLastCertificate ? "vwRegisterCertificateActual" : "vwRegisterCertificate") + "  where OperationDate " +
@@ -650,10 +648,10 @@ namespace IS.DaldeNia.DAL.Certificate
                                                                               + (string.IsNullOrWhiteSpace(serNumPerson) ? "" : " AND SerieNumberPassport LIKE '%'+LTRIM(RTRIM({5}))+'%' ")
                                                                               + (string.IsNullOrWhiteSpace(issueReason) ? "" : " AND ReasonIssued LIKE  '%'+LTRIM(RTRIM({6}))+'%' ")
                                                                               + (!string.IsNullOrWhiteSpace(categories) ? " AND (" + categories + ")" : string.Empty)
-                                                                    + " order by OperationDate,SerieNumber", startDate, endDate, curretnInsp, name, serNum, serNumPerson, issueReason).ToList());
+                                                                    + " order by OperationDate,SerieNumber", startDate, endDate, currentInsp, name, serNum, serNumPerson, issueReason).ToList());
                 else
 
-                    xx.AddRange(_unitOfWork.ExecuteQuery<RegisterCertificateView>("SELECT " +
+                    result.AddRange(_unitOfWork.ExecuteQuery<RegisterCertificateView>("SELECT " +
 
                                                  (searchResults != -1 ? ("TOP(" + searchResults + ")") : "")
                                                                                     + " * FROM vwRegisterTempCertificate  where OperationDate " +
@@ -663,10 +661,10 @@ namespace IS.DaldeNia.DAL.Certificate
                                                  + (string.IsNullOrWhiteSpace(serNumPerson) ? "" : " AND SerieNumberPassport LIKE '%'+LTRIM(RTRIM({5}))+'%' ")
                                                  + (string.IsNullOrWhiteSpace(issueReason) ? "" : " AND ReasonIssued LIKE  '%'+LTRIM(RTRIM({6}))+'%' ")
                                                  + (!string.IsNullOrWhiteSpace(categories) ? " AND (" + categories + ")" : string.Empty)
-                                                                    + " order by OperationDate,SerieNumber", startDate, endDate, curretnInsp, name, serNum, serNumPerson, issueReason).ToList());
+                                                                    + " order by OperationDate,SerieNumber", startDate, endDate, currentInsp, name, serNum, serNumPerson, issueReason).ToList());
             }
 
-            return xx;
+            return result;
         }
 
         /// <summary>
@@ -678,12 +676,12 @@ namespace IS.DaldeNia.DAL.Certificate
             if (IsTempCertificate)
             {
                 return _unitOfWork.ExecuteQuery<RegisterCertificateMonthView>(@"SELECT MONTH(CurrentMonth) as Month, YEAR(CurrentMonth) as Year, CertificatesCount
-                            from fnGetRegisterTempCertificateByMonth({0},{1},{2})", startDate, endDate, inspectorate_Id).ToList(); ;
+                            from fnGetRegisterTempCertificateByMonth({0},{1},{2})", startDate, endDate, inspectorate_Id).ToList();
             }
             else
             {
                 return _unitOfWork.ExecuteQuery<RegisterCertificateMonthView>(@"SELECT MONTH(CurrentMonth) as Month, YEAR(CurrentMonth) as Year, CertificatesCount
-                            from fnGetRegisterCertificateByMonth({0},{1},{2})", startDate, endDate, inspectorate_Id).ToList(); ;
+                            from fnGetRegisterCertificateByMonth({0},{1},{2})", startDate, endDate, inspectorate_Id).ToList();
             }
         }
 
@@ -714,23 +712,23 @@ namespace IS.DaldeNia.DAL.Certificate
             string name,
             string serNum, int? currentInsp)
         {
-            var xx = new List<RegisterCertificateView>();
+            var result = new List<RegisterCertificateView>();
 
             if (!currentInsp.HasValue)
             {
-                xx.AddRange(_unitOfWork.ExecuteQuery<RegisterCertificateView>("Select *,IsNotValid AS IsInvalid  From vwInvalidCertificate  where (EndDate IS NULL OR EndDate< {0} OR IsNotValid=1) "
+                result.AddRange(_unitOfWork.ExecuteQuery<RegisterCertificateView>("Select *,IsNotValid AS IsInvalid  From vwInvalidCertificate  where (EndDate IS NULL OR EndDate< {0} OR IsNotValid=1) "
                                                                 + (string.IsNullOrEmpty(name) ? "" : " AND FullName LIKE '%'+LTRIM(RTRIM({1}))+'%'")
                                                                 + (string.IsNullOrEmpty(serNum) ? "" : " AND SerieNumber LIKE '%'+LTRIM(RTRIM({2}))+'%'")
                                                                 + " order by OperationDate,SerieNumber", foundDate, name, serNum).ToList());
             }
             else
             {
-                xx.AddRange(_unitOfWork.ExecuteQuery<RegisterCertificateView>("Select *,IsNotValid AS IsInvalid From vwInvalidCertificate  where (EndDate IS NULL OR EndDate< {0} OR IsNotValid=1)  AND  CodeInsp={1} "
+                result.AddRange(_unitOfWork.ExecuteQuery<RegisterCertificateView>("Select *,IsNotValid AS IsInvalid From vwInvalidCertificate  where (EndDate IS NULL OR EndDate< {0} OR IsNotValid=1)  AND  CodeInsp={1} "
                     + (string.IsNullOrEmpty(name) ? "" : " AND FullName LIKE '%'+LTRIM(RTRIM({2}))+'%'")
                                                                                  + (string.IsNullOrEmpty(serNum) ? "" : " AND SerieNumber LIKE '%'+LTRIM(RTRIM({3}))+'%'")
                                                                 + " order by OperationDate,SerieNumber", foundDate, currentInsp, name, serNum).ToList());
             }
-            return xx;
+            return result;
         }
 
         /// <summary>
@@ -750,44 +748,44 @@ namespace IS.DaldeNia.DAL.Certificate
         {
             dateFrom = DateHelper.StartOfDay(dateFrom);
             dateTo = DateHelper.EndOfDay(dateTo);
-            String querry = "";
+            string query;
             if (!Inspectorate_Id.HasValue)
             {
                 if (!IsTempCertificate)
-                    querry = "Select * From vwRegisterCertificate  where OperationDate " +
+                    query = "Select * From vwRegisterCertificate  where OperationDate " +
                                                                               "BETWEEN ISNULL({0}, OperationDate) AND ISNULL({1}, OperationDate)"
                                                                               + (string.IsNullOrEmpty(name) ? "" : " AND Fullname LIKE '%'+LTRIM(RTRIM({2}))+'%'")
                                                                               + (string.IsNullOrEmpty(serNum) ? "" : " AND SerieNumber LIKE '%'+LTRIM(RTRIM({3}))+'%'")
                                                                               ;
                 else
-                    querry = "Select * From vwRegisterTempCertificate  where OperationDate " +
+                    query = "Select * From vwRegisterTempCertificate  where OperationDate " +
                                                 "BETWEEN ISNULL({0}, OperationDate) AND ISNULL({1}, OperationDate)"
                                                 + (string.IsNullOrEmpty(name) ? "" : " AND Fullname LIKE '%'+LTRIM(RTRIM({2}))+'%'")
                                                 + (string.IsNullOrEmpty(serNum) ? "" : " AND SerieNumber LIKE '%'+LTRIM(RTRIM({3}))+'%'")
                                                 ;
 
-                // The argument list must line up with the placeholders in querry. Unused trailing
+                // The argument list must line up with the placeholders in query. Unused trailing
                 // arguments are passed but not referenced.
-                count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + querry + ") t", dateFrom, dateTo, name, serNum).First();
-                return _unitOfWork.ExecuteQuery<RegisterCertificateView>(GetPaging(querry, start, limit, sort), dateFrom, dateTo, name, serNum).ToList();
+                count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + query + ") t", dateFrom, dateTo, name, serNum).First();
+                return _unitOfWork.ExecuteQuery<RegisterCertificateView>(GetPaging(query, start, limit, sort), dateFrom, dateTo, name, serNum).ToList();
             }
             else
             {
                 if (!IsTempCertificate)
-                    querry = "Select * From vwRegisterCertificate  where OperationDate " +
+                    query = "Select * From vwRegisterCertificate  where OperationDate " +
                                                                              "BETWEEN ISNULL({0}, OperationDate) AND ISNULL({1}, OperationDate) and Inspectorate_Id={2} "
                                                                              + (string.IsNullOrEmpty(name) ? "" : " AND Fullname LIKE '%'+LTRIM(RTRIM({3}))+'%'")
                                                                              + (string.IsNullOrEmpty(serNum) ? "" : " AND SerieNumber LIKE '%'+LTRIM(RTRIM({4}))+'%'")
                                                                              ;
                 else
-                    querry = "Select * From vwRegisterTempCertificate  where OperationDate " +
+                    query = "Select * From vwRegisterTempCertificate  where OperationDate " +
                                                 "BETWEEN ISNULL({0}, OperationDate) AND ISNULL({1}, OperationDate) and Inspectorate_Id={2} "
                                                 + (string.IsNullOrEmpty(name) ? "" : " AND Fullname LIKE '%'+LTRIM(RTRIM({3}))+'%'")
                                                 + (string.IsNullOrEmpty(serNum) ? "" : " AND SerieNumber LIKE '%'+LTRIM(RTRIM({4}))+'%'")
                                                 ;
             }
-            count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + querry + ") t", dateFrom, dateTo, Inspectorate_Id, name, serNum).First();
-            return _unitOfWork.ExecuteQuery<RegisterCertificateView>(GetPaging(querry, start, limit, sort), dateFrom, dateTo, Inspectorate_Id, name, serNum).ToList();
+            count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + query + ") t", dateFrom, dateTo, Inspectorate_Id, name, serNum).First();
+            return _unitOfWork.ExecuteQuery<RegisterCertificateView>(GetPaging(query, start, limit, sort), dateFrom, dateTo, Inspectorate_Id, name, serNum).ToList();
         }
 
         /// <summary>
@@ -808,11 +806,11 @@ namespace IS.DaldeNia.DAL.Certificate
                 .Include(x => x.Inspector)
                 .Include(x => x.EducationDocumentCertificateIssueOperation
                     .Select(e => e.EducationDocument))
-                .Where(x => (x.OperationDate > startDate || x.OperationDate == startDate) && (x.OperationDate < endDate || x.OperationDate == endDate) && x.ExamProtocolNumber == number && x.Inspector.Inspectorate_Id == inspId).ToList();
+                .Where(x => x.OperationDate >= startDate && x.OperationDate <= endDate && x.ExamProtocolNumber == number && x.Inspector.Inspectorate_Id == inspId).ToList();
 
             // Row numbers in the printed protocol start at 1 and follow the order the query
             // returns.
-            var k = 1;
+            var rowNumber = 1;
 
             foreach (var operation in operations)
             {
@@ -827,9 +825,9 @@ namespace IS.DaldeNia.DAL.Certificate
 
                 // Requires each person to be a PhysicalPerson with a birth date; otherwise the
                 // cast or .Value throws.
-                list.Add(new PrintProtocolView(k, operation.Person.Fullname, ((PhysicalPerson)operation.Person).BirthDate.Value, issueDate, categories));
+                list.Add(new PrintProtocolView(rowNumber, operation.Person.Fullname, ((PhysicalPerson)operation.Person).BirthDate.Value, issueDate, categories));
 
-                k += 1;
+                rowNumber += 1;
             }
 
             return list;
@@ -840,8 +838,7 @@ namespace IS.DaldeNia.DAL.Certificate
         /// </summary>
         public Inspector GetInspectorOnIdOperation(long id)
         {
-            Inspector inspector =  DbSet.Where(x => x.Id == id).Select(x => x.Inspector).Single();
-            return inspector;
+            return DbSet.Where(x => x.Id == id).Select(x => x.Inspector).Single();
         }
 
         /// <summary>
@@ -872,9 +869,9 @@ namespace IS.DaldeNia.DAL.Certificate
 
             // Only parsed long values reach the IN list, so the text placed in the SQL is digits
             // and commas only.
-            var querry = "SELECT *, o.OperationDate FROM OperationSet_CommonCertificateOperation as c join OperationSet o on o.Id = c.Id where c.id in(" + string.Join(",", ids) + ")";
+            var query = "SELECT *, o.OperationDate FROM OperationSet_CommonCertificateOperation as c join OperationSet o on o.Id = c.Id where c.id in(" + string.Join(",", ids) + ")";
             
-            return _unitOfWork.ExecuteQuery<CommonCertificateOperation>(querry).ToList();
+            return _unitOfWork.ExecuteQuery<CommonCertificateOperation>(query).ToList();
         }
 
         /// <summary>
