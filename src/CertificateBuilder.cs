@@ -10,9 +10,9 @@ namespace IS.DaldeNia.DAL.Certificate
     public class CertificateBuilder
     {
         private CommonCertificateOperation _operation;
-        private IS.DaldeNia.Platform.DAL.Common.UnitOfWorkBase uow;
+        private UnitOfWorkBase uow;
 
-        public CertificateBuilder(CommonCertificateOperation operation, IS.DaldeNia.Platform.DAL.Common.UnitOfWorkBase unitOfWork)
+        public CertificateBuilder(CommonCertificateOperation operation, UnitOfWorkBase unitOfWork)
         {
             _operation = operation;
             uow = unitOfWork;
@@ -114,10 +114,10 @@ namespace IS.DaldeNia.DAL.Certificate
          
             var dao = new ExamineeEducationDocumentDAO(uow);
             var docs = dao.Get(examinee.Id, examinee.Institution_Id, examinee.Institution_Guid);
-            var os = new EducationDocumentDAO(uow);
+            var educationDocumentDAO = new EducationDocumentDAO(uow);
             foreach (ExamineeEducationDocument doc in docs)
             {
-                var ed = os.Get(doc.Serie + " " + doc.Number, doc.Type, doc.Issued, doc.Categories, _operation.Person_Id.Value);
+                var ed = educationDocumentDAO.Get(doc.Serie + " " + doc.Number, doc.Type, doc.Issued, doc.Categories, _operation.Person_Id.Value);
                 if (ed != null && !operation.EducationDocumentCertificateIssueOperation.Any(x =>
                         x.EducationDocument.Number == doc.Serie + " " + doc.Number
                         && x.EducationDocument.Type == doc.Type
@@ -155,7 +155,7 @@ namespace IS.DaldeNia.DAL.Certificate
                 {
                     _operation.IsNational = true;
 
-                    var eduDocument = os.Get(claim.SerieCertificateBeforeNational + " " + claim.NumberCertificateBeforeNational,
+                    var eduDocument = educationDocumentDAO.Get(claim.SerieCertificateBeforeNational + " " + claim.NumberCertificateBeforeNational,
                         "УДОСТОВЕРЕНИЕ",
                         claim.IssuedCertificateBeforeNational.Contains("ГОСТЕХНАДЗОР") ? claim.IssuedCertificateBeforeNational.Replace("ГОСТЕХНАДЗОР", "ГТН") + " " + claim.StateOfExtraditionNational : claim.IssuedCertificateBeforeNational,
                         null,
@@ -200,8 +200,8 @@ namespace IS.DaldeNia.DAL.Certificate
                 if (claim != null)
                 {
                     operation.SerieCertificateBefore = claim.SerieCertificateBefore;
-                    var num = -1;
-                    operation.NumberCertificateBefore = int.TryParse(claim.NumberCertificateBefore, out num) && num > 0 ? Convert.ToInt32(claim.NumberCertificateBefore) : (int?)null;
+                    int num;
+                    operation.NumberCertificateBefore = int.TryParse(claim.NumberCertificateBefore, out num) && num > 0 ? num : (int?)null;
                     operation.IssueCertificateBefore = claim.IssuedCertificateBefore;
                     operation.IssueDateCertificateBefore = claim.IssueDateCertificateBefore;
                     operation.CategoryCertificateBefore = claim.CategoryCertificateBefore;

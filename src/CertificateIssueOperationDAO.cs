@@ -92,11 +92,11 @@ namespace IS.DaldeNia.DAL.Certificate
         /// </summary>
         public List<RegisterCertificateView> GetForGEPSCertificateBeforeExpire()
         {
-            // The option value is added as months despite the variable name, so 3 gives a window
-            // from today to the end of the day three months ahead.
-            var daysBeforeEnd = (new Common.RegionOptionDAO(_unitOfWork)).GetIntOption(293);
+            // The option value is a number of months, so 3 gives a window from today to the end
+            // of the day three months ahead.
+            var monthsBeforeEnd = (new Common.RegionOptionDAO(_unitOfWork)).GetIntOption(293);
             var beginDate = DateTime.Now;
-            var endDate = beginDate.AddMonths(daysBeforeEnd);
+            var endDate = beginDate.AddMonths(monthsBeforeEnd);
 
             return
                 _unitOfWork.ExecuteQuery<RegisterCertificateView>("SELECT * FROM vwCertificateActualForGeps " +
@@ -149,19 +149,15 @@ namespace IS.DaldeNia.DAL.Certificate
         {
             try
             {
-                var subtypesId = new List<long>();
-                subtypesId.Add(13);
-                subtypesId.Add(27);
-
                 // Picks the first special document of the operation whose block subtype is 13 or
                 // 27; if both exist, which one wins is not fixed by ordering.
-                var subTypeIdList = _unitOfWork.DbSet<OperationSpecialDocument>()
+                var subtypeId = _unitOfWork.DbSet<OperationSpecialDocument>()
                     .Where(x => x.Operation_Id == operationId &&
                                 (x.SpecialDocument.SpecialDocumentBlock.Subtype_Id == 13 ||
                                 x.SpecialDocument.SpecialDocumentBlock.Subtype_Id == 27)).Select(x => x.SpecialDocument.SpecialDocumentBlock.Subtype_Id).FirstOrDefault();
 
                 // Falls back to 13 when the operation has no such document.
-                return subTypeIdList.HasValue ? subTypeIdList.GetValueOrDefault() : 13;
+                return subtypeId ?? 13;
             }
             catch (Exception ex)
             {
