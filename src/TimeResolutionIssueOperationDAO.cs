@@ -89,13 +89,12 @@ namespace IS.DaldeNia.DAL.Certificate
         /// </summary>
         public List<TimeResolutionOperationView> GetArchive(long personNumber)
         {
-            List<TimeResolutionOperationView> l = new List<TimeResolutionOperationView>();
-            l = this._unitOfWork.ExecuteQuery<TimeResolutionOperationView>("SELECT * FROM vwTimeResolution WHERE PersonNumber = {0} ORDER BY DateIssued DESC, Id DESC", personNumber).ToList();
-            if (l.Count >= 1)
+            var list = this._unitOfWork.ExecuteQuery<TimeResolutionOperationView>("SELECT * FROM vwTimeResolution WHERE PersonNumber = {0} ORDER BY DateIssued DESC, Id DESC", personNumber).ToList();
+            if (list.Count >= 1)
             {
-                l.Remove(l[0]);
+                list.Remove(list[0]);
             }
-            return l;
+            return list;
         }
 
         /// <summary>
@@ -189,7 +188,7 @@ namespace IS.DaldeNia.DAL.Certificate
             try
             {
                 var activeCertificate = this.DbSetView.Single(x => x.Id == Id);
-                var semd = this._unitOfWork.DbSet<Platform.Core.Data.Person>().Single(x => x.Id == activeCertificate.Person_Id);
+                var person = this._unitOfWork.DbSet<Platform.Core.Data.Person>().Single(x => x.Id == activeCertificate.Person_Id);
                 return this.DbSetView.Where(x => x.Person.Number == activeCertificate.Person.Number && x.Id != Id).OrderByDescending(x => x.OperationDate).FirstOrDefault();
             }
             catch (InvalidOperationException)
@@ -209,8 +208,8 @@ namespace IS.DaldeNia.DAL.Certificate
         /// </summary>
         public bool IsActiveCertificate(long id)
         {
-            var obj = this._unitOfWork.DbSet<TimeResolutionIssueOperation>().Include(x => x.Person).Single(x => x.Id == id);
-            var personNumber = obj.Person.Number;
+            var operation = this._unitOfWork.DbSet<TimeResolutionIssueOperation>().Include(x => x.Person).Single(x => x.Id == id);
+            var personNumber = operation.Person.Number;
             // Value throws when the person has no number.
             TimeResolutionIssueOperation activeIssueOperation = GetActiveCertificate(personNumber.Value);
             return this._unitOfWork.DbSet<TimeResolutionIssueOperation>().Single(x => x.Id == id).Id == activeIssueOperation.Id;

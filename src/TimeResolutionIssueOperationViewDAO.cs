@@ -46,17 +46,17 @@ namespace IS.DaldeNia.DAL.Certificate
         }
 
         /// <summary>
-        /// Wraps query s in a row_number page; start is zero based, so start 20 and limit 10 give
+        /// Wraps query in a row_number page; start is zero based, so start 20 and limit 10 give
         /// rows 21 to 30. Id is added as a tie breaker so pages do not overlap on equal sort
         /// values.
         /// </summary>
-        public static string GetPaging(string s, int start, int limit, string sort)
+        public static string GetPaging(string query, int start, int limit, string sort)
         {
             // sort is pasted into the SQL text, so only letters, digits, underscores, brackets,
             // dots, spaces and commas are let through.
             if (sort != null && !Regex.IsMatch(sort, @"^[A-Za-z0-9_\[\]\.\s,]*$"))
                 throw new ArgumentException("Invalid sort expression.", "sort");
-            return string.Format("select * from (select row_number() over(order by " + sort + ", Id) as _pagenumber, t.* from ({0}) t) q where _pagenumber between {1} and {2} order by " + sort, s, start + 1, start + limit, sort);
+            return string.Format("select * from (select row_number() over(order by " + sort + ", Id) as _pagenumber, t.* from ({0}) t) q where _pagenumber between {1} and {2} order by " + sort, query, start + 1, start + limit, sort);
         }
 
         /// <summary>

@@ -37,8 +37,7 @@ namespace IS.DaldeNia.DAL.Certificate
         /// </summary>
         public List<TimeResolutionOperationView> GetArchive(long personNumber)
         {
-            List<TimeResolutionOperationView> returnList = new List<TimeResolutionOperationView>();
-                returnList =
+            List<TimeResolutionOperationView> returnList =
                     _unitOfWork.ExecuteQuery<TimeResolutionOperationView>(
                         "SELECT * FROM vwTimeResolution WHERE PersonNumber = {0} ORDER BY DateIssued DESC, Id DESC",
                         personNumber).ToList();
