@@ -27,12 +27,12 @@ namespace IS.DaldeNia.DAL.Certificate
 
       // Attached photocopies are matched by object id and the type tag "EducationDocument", so
       // removing them here keeps no orphan rows behind.
-      foreach(Photocopy bw in _unitOfWork.DbSet<Photocopy>().Where(x => x.Object_Id == id
+      foreach(Photocopy photocopy in _unitOfWork.DbSet<Photocopy>().Where(x => x.Object_Id == id
                                                                         &&x.ObjectType == "EducationDocument").ToList())
       {
         // Removal is only staged; it is saved together with the document delete in the base commit
         // below.
-        _unitOfWork.DbSet<Photocopy>().Remove(bw);
+        _unitOfWork.DbSet<Photocopy>().Remove(photocopy);
       }
 
       base.DeleteAndCommit(id);

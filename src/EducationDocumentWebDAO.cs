@@ -23,8 +23,7 @@ namespace IS.DaldeNia.DAL.Certificate
         public List<EducationDocument> GetAll(long personNumber, string defaultSortBy, string sortBy, IDictionary<string, SearchItem> searchBy, IDictionary<string, string> searchByType)
         {
             List<EducationDocument> inputList = DbSetView.Where(x=>x.PhysicalPerson.Number == personNumber).ToList();
-            List<EducationDocument> retList = inputList.WhereDynamic(searchBy, searchByType).OrderDynamic(sortBy, defaultSortBy).ToList();
-            return retList;
+            return inputList.WhereDynamic(searchBy, searchByType).OrderDynamic(sortBy, defaultSortBy).ToList();
         }
     }
     #endregion

@@ -19,7 +19,7 @@ namespace IS.DaldeNia.DAL.Certificate
         /// конструктор, принимает контекст, передает его базисному конструктору
         /// </summary>
         /// <param name="context">контекст</param>
-        public RegisterCertificateViewWebDAO(IS.DaldeNia.Platform.DAL.Common.UnitOfWorkBase context)
+        public RegisterCertificateViewWebDAO(UnitOfWorkBase context)
             : base(context)
         {
         }
@@ -43,7 +43,7 @@ namespace IS.DaldeNia.DAL.Certificate
         public List<RegisterCertificateView> GetAllWithPaging(bool IsTempCertificate, DateTime? startDate, DateTime? endDate, string name, string serNum, long? inspectorate_Id, bool isLastCertificate, string serNumPerson, string issueReason, string categories, int page, int limit, string sort, out int count, string search, bool countRecord = true)
         {
 
-            string query = string.Empty;
+            string query;
 
             startDate = DateHelper.StartOfDay(startDate);
             endDate = DateHelper.EndOfDay(endDate);
@@ -103,7 +103,7 @@ namespace IS.DaldeNia.DAL.Certificate
 
             if (countRecord)
             {
-                count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + query + ") t", parameters).First<int>();
+                count = _unitOfWork.ExecuteQuery<int>("SELECT COUNT(*) FROM (" + query + ") t", parameters).First();
             }
             else
             {
@@ -111,7 +111,7 @@ namespace IS.DaldeNia.DAL.Certificate
             }
 
             return
-                _unitOfWork.ExecuteQuery<IS.DaldeNia.Core.Data.View.RegisterCertificateView>(
+                _unitOfWork.ExecuteQuery<RegisterCertificateView>(
                     GetPaging(query,
                     page, limit, sort), parameters).ToList();
         }

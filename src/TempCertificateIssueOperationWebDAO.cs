@@ -23,8 +23,7 @@ namespace IS.DaldeNia.DAL.Certificate
         /// </summary>
         public List<CertificateIssueView> GetFilteredData(List<CertificateIssueView> inputList, string sortBy, string defaultSortBy, IDictionary<string, SearchItem> searchBy, IDictionary<string, string> searchByType)
         {
-            List<CertificateIssueView> retList = inputList.WhereDynamic(searchBy, searchByType).OrderDynamic(sortBy, defaultSortBy).ToList();
-            return retList;
+            return inputList.WhereDynamic(searchBy, searchByType).OrderDynamic(sortBy, defaultSortBy).ToList();
         }
 
         /// <summary>

@@ -15,8 +15,8 @@ namespace IS.DaldeNia.DAL.Certificate
 
         public List<UnitedPersonRestrictionView> GetPersonRestrictions(PersonView person)
         {
-            var query = string.Empty;
-            var param = new object[0];
+            string query;
+            object[] param;
             if (person.IsPhysical)
             {
                 query = "PersonName = {0} AND BirthDate = {1}";
